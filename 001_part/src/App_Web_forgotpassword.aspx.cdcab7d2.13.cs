@@ -159,7 +159,7 @@ public class ForgotPassword : global::System.Web.UI.Page {
         string questionMandatory = repository.executeScalar(settingQuery);
         
         if (questionMandatory.ToUpper().Equals("TRUE")) {
-            repository.getUsersSecurityQuestion(UserID, false, ref msg, ref pageName, ref selectedQuestionId);
+            repository.getUsersSecurityQuestion(UserID, false, out msg, out pageName, out selectedQuestionId);
             ViewState["UsersQuestionID"] = selectedQuestionId;
             Session["UsersQuestionID"] = selectedQuestionId;
             if (selectedQuestionId > 0) {
@@ -201,7 +201,7 @@ public class ForgotPassword : global::System.Web.UI.Page {
                 command.CommandText = "SELECT Id FROM USERMASTER WHERE Login = ?";
                 string userId = Convert.ToString(command.ExecuteScalar());
                 string policyMessage = "";
-                repository.AddNewUserInPasswordPolicy(userId, false, UserID, userName, newPassword, ref msg, ref policyMessage);
+                repository.AddNewUserInPasswordPolicy(userId, false, UserID, userName, newPassword, out msg, out policyMessage);
                 if (msg.Contains("successfully")) {
                     if (testMailImport.sendMailAboutPassword(userEmail, newPassword, userName, UserID)) {
                         command.CommandText = "Update Usermaster set Password=? where Login = ?";
@@ -304,7 +304,7 @@ public class ForgotPassword : global::System.Web.UI.Page {
         model.IpAddress = getIPAdd(strConnectionString);
         ddlForgotPass.SelectedValue = Convert.ToString(Session["UsersQuestionID"]);
         exp.WriteToLog("Call To ForgotPassword Method", "ForgotPassword.aspx");
-        ppRepository.ForgotPassword(model, false, ref msg, ref pageName, ref emailID, ref MailMsg);
+        ppRepository.ForgotPassword(model, false, out msg, out pageName, out emailID, out MailMsg);
         if (string.IsNullOrEmpty(msg)) {
             lblmessage.Text = "Please try again";
             return;

@@ -1,0 +1,25 @@
+using System.Data;
+using System.Data.SqlClient;
+
+namespace PasswordPolicyCL
+{
+    public static class PasswordPolicyRepositoryFunction
+    {
+        /// <summary>
+        /// Every security question, with the columns id and question.
+        /// </summary>
+        public static DataTable getQuestions()
+        {
+            new PasswordPolicyConnection();
+            DataTable dt = new DataTable();
+            using (SqlConnection con = new SqlConnection(PasswordPolicyConnection.constr))
+            {
+                using (SqlDataAdapter da = new SqlDataAdapter("select id, question from PSECURITYQUESTIONS order by id", con))
+                {
+                    da.Fill(dt);
+                }
+            }
+            return dt;
+        }
+    }
+}
