@@ -1,10 +1,13 @@
 #!/usr/bin/env bash
-# Builds all, runs the tests under mono and prints "N passed, N failed".
+# Builds all, starts the services that the tests need, runs the tests under mono and prints
+# "N passed, N failed".
 set -euo pipefail
 cd "$(dirname "$0")"
 bash build.sh
 runner=$(ls ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe)
 mkdir -p .run
+bash services.sh start
+trap "bash services.sh stop" EXIT
 status=0
 mono "$runner" tests/PasswordPolicyCL.Tests/bin/Debug/net48/PasswordPolicyCL.Tests.dll -xml .run/results.xml || status=$?
 python3 - <<'PY'

@@ -1,0 +1,51 @@
+#!/usr/bin/env bash
+# services.sh start|stop: a private MariaDB (its own data folder under .run) loaded with the schema,
+# and the SQL Server stand-in, on 127.0.0.1 with the ports of settings.env.
+set -euo pipefail
+cd "$(dirname "$0")"
+source settings.env
+run=$PWD/.run
+
+wait_for_port() {
+    for _ in $(seq 100); do
+        (echo > /dev/tcp/127.0.0.1/"$1") 2>/dev/null && return 0
+        sleep 0.2
+    done
+    echo "nothing listens on port $1" >&2
+    return 1
+}
+
+stop() {
+    for pidfile in "$run"/*.pid; do
+        [ -f "$pidfile" ] || continue
+        kill "$(cat "$pidfile")" 2>/dev/null || true
+        rm -f "$pidfile"
+    done
+}
+
+start() {
+    stop
+    rm -rf "$run/mariadb" "$run/mailer"
+    mkdir -p "$run/mariadb" "$run/mailer/PendingMail"
+    mariadb-install-db --no-defaults --datadir="$run/mariadb/data" --user=root --lower-case-table-names=1 \
+        --auth-root-authentication-method=normal > "$run/mariadb/install.log" 2>&1
+    mariadbd --no-defaults --datadir="$run/mariadb/data" --user=root --socket="$run/mariadb/sock" \
+        --port="$MARIADB_PORT" --bind-address=127.0.0.1 --lower-case-table-names=1 > "$run/mariadb/server.log" 2>&1 &
+    echo $! > "$run/mariadb.pid"
+    wait_for_port "$MARIADB_PORT"
+    mariadb --no-defaults -uroot --socket="$run/mariadb/sock" <<SQL
+CREATE DATABASE passwordpolicy;
+CREATE USER 'app'@'%' IDENTIFIED BY 'app';
+CREATE USER 'app'@'localhost' IDENTIFIED BY 'app';
+GRANT ALL ON passwordpolicy.* TO 'app'@'%';
+GRANT ALL ON passwordpolicy.* TO 'app'@'localhost';
+SQL
+    mariadb --no-defaults -uroot --socket="$run/mariadb/sock" passwordpolicy < 002_PasswordPolicyCL/sql/schema.sql
+    mariadb --no-defaults -uroot --socket="$run/mariadb/sock" passwordpolicy \
+        -e "UPDATE settings SET name='$run/mailer/' WHERE id='SAPLMAILERPATH'"
+    dotnet stubs/SqlServer/bin/Debug/net10.0/SqlServer.dll > "$run/sqlserver.log" 2>&1 &
+    echo $! > "$run/sqlserver.pid"
+    wait_for_port "$SQLSERVER_PORT"
+}
+
+"$1"
