@@ -71,6 +71,13 @@ DELIMITER //
 CREATE FUNCTION fn_PolicySetting(keyName VARCHAR(100)) RETURNS INT READS SQL DATA
     RETURN COALESCE((SELECT CAST(s.value AS SIGNED) FROM PPASSWORDPOLICYSETTINGS s WHERE s.KeyName = keyName), 0)//
 
+-- Stores a password's MD5 in the policy and in usermaster, expiring in the given days.
+CREATE PROCEDURE pr_StorePassword(IN login VARCHAR(100), IN md5Password VARCHAR(100), IN expiryDays INT)
+BEGIN
+    UPDATE PAASSWORDPOLICY p SET p.CURRENTPASSWORD = md5Password, p.EXPIRYDATE = NOW() + INTERVAL expiryDays DAY WHERE p.LoginID = login;
+    UPDATE usermaster u SET u.Password = md5Password WHERE u.Login = login;
+END//
+
 CREATE PROCEDURE pr_AddNewUser(IN UserID VARCHAR(50), IN UserName VARCHAR(100), IN FullName VARCHAR(200),
     IN Password VARCHAR(100), IN MD5Password VARCHAR(100), IN IsJALTELIOPortal BOOLEAN,
     OUT Msg VARCHAR(200), OUT MailMsg VARCHAR(200))
@@ -138,9 +145,7 @@ BEGIN
         SET Msg = 'Security answer is wrong.';
         SET PageName = 'ForgotPassword.aspx';
     ELSE
-        UPDATE PAASSWORDPOLICY p SET p.CURRENTPASSWORD = MD5NewPassword,
-            p.EXPIRYDATE = NOW() + INTERVAL fn_PolicySetting('TEMPERORYPASSWORDEXPIREDDAYS') DAY WHERE p.LoginID = userId;
-        UPDATE usermaster u SET u.Password = MD5NewPassword WHERE u.Login = userId;
+        CALL pr_StorePassword(userId, MD5NewPassword, fn_PolicySetting('TEMPERORYPASSWORDEXPIREDDAYS'));
         SELECT u.Emailid, CONCAT('Hello <b>', u.Name, '</b>, <BR/><BR/>Your new password is <b>', newPassword,
             '</b>.<BR/> Please change it after you log in.') INTO EmailID, MailMsg FROM usermaster u WHERE u.Login = userId;
         SET Msg = 'Please check email for new password.';
@@ -176,9 +181,7 @@ BEGIN
         SET Msg = 'Old password is wrong.';
         SET PageName = 'ChangePassword.aspx';
     ELSE
-        UPDATE PAASSWORDPOLICY p SET p.CURRENTPASSWORD = MD5NewPassword,
-            p.EXPIRYDATE = NOW() + INTERVAL fn_PolicySetting('PASSWORDEXPIREDDAYS') DAY WHERE p.LoginID = userId;
-        UPDATE usermaster u SET u.Password = MD5NewPassword WHERE u.Login = userId;
+        CALL pr_StorePassword(userId, MD5NewPassword, fn_PolicySetting('PASSWORDEXPIREDDAYS'));
         SELECT u.Emailid, CONCAT('Hello <b>', u.Name, '</b>, <BR/><BR/>Your password has been changed.')
             INTO EmailID, MailMsg FROM usermaster u WHERE u.Login = userId;
         SET Msg = 'Password changed successfully.';
@@ -193,9 +196,7 @@ BEGIN
     IF NOT EXISTS (SELECT 1 FROM PAASSWORDPOLICY p WHERE p.LoginID = userId) THEN
         SET Msg = 'User does not exist in password policy.';
     ELSE
-        UPDATE PAASSWORDPOLICY p SET p.CURRENTPASSWORD = MD5NewPassword,
-            p.EXPIRYDATE = NOW() + INTERVAL fn_PolicySetting('TEMPERORYPASSWORDEXPIREDDAYS') DAY WHERE p.LoginID = userId;
-        UPDATE usermaster u SET u.Password = MD5NewPassword WHERE u.Login = userId;
+        CALL pr_StorePassword(userId, MD5NewPassword, fn_PolicySetting('TEMPERORYPASSWORDEXPIREDDAYS'));
         IF IsHoleModuleReset THEN
             DELETE a FROM PUSERSECURITYANSWERS a WHERE a.LoginID = userId;
         END IF;
