@@ -844,7 +844,7 @@ namespace PasswordPolicyCL
                 }
                 XmlDocument doc = new XmlDocument();
                 doc.Load(pathstr + "\\MailSent.xml");
-                XmlNodeList xn = doc.SelectNodes("/Mail");
+                XmlNodeList xn = doc.SelectNodes("/MailSent/Mail");
 
 
 
@@ -1406,18 +1406,18 @@ namespace PasswordPolicyCL
                 {
                     XmlDocument doc = new XmlDocument();
                     doc.Load(pathstr);
-                    XmlNodeList xn = doc.SelectNodes("//FavouriteReportUsers//Mail");
+                    XmlNodeList xn = doc.SelectNodes("/DocumentElement/FAVOURITEREPORTUSERS");
                     foreach (XmlElement node in xn)
                     {
-                        if (node.SelectSingleNode("FAVOURITEREPORTUSERS").InnerText == UpdateElement.FavouriteId)
+                        if (node.SelectSingleNode("FavouriteId").InnerText == UpdateElement.FavouriteId)
                         {
 
-                            node.SelectSingleNode("ControlId").InnerText = UpdateElement.FavouriteId;
+                            node.SelectSingleNode("FavouriteId").InnerText = UpdateElement.FavouriteId;
                             node.SelectSingleNode("UserId").InnerText = UpdateElement.UserId;
-                            node.SelectSingleNode("ReportTitle").InnerText = UpdateElement.IsDashboard;
-                            node.SelectSingleNode("Criteria").InnerText = UpdateElement.GraphType;
-                            node.SelectSingleNode("Format").InnerText = UpdateElement.IsPreProcessed;
-                            node.SelectSingleNode("Action").InnerText = UpdateElement.DisplayOrder;
+                            node.SelectSingleNode("IsDashboard").InnerText = UpdateElement.IsDashboard;
+                            node.SelectSingleNode("GraphType").InnerText = UpdateElement.GraphType;
+                            node.SelectSingleNode("IsPreProcessed").InnerText = UpdateElement.IsPreProcessed;
+                            node.SelectSingleNode("DisplayOrder").InnerText = UpdateElement.DisplayOrder;
 
 
                             doc.Save(pathstr);
@@ -1654,9 +1654,9 @@ namespace PasswordPolicyCL
                 pathstr += "FavouriteReport.xml";
                 if (!File.Exists(pathstr))
                 {
-                    // The new file gets the root element FAVOURITEREPORT. The record is then
-                    // appended as a child of that root.
-                    CreateXMLfile(pathstr, "FAVOURITEREPORT");
+                    // The new file gets the root element DocumentElement, which the reads select. The
+                    // record is then appended as a child of that root.
+                    CreateXMLfile(pathstr, "DocumentElement");
                     XmlDocument doc = new XmlDocument();
                     doc.Load(pathstr);
                     XmlNode newel = doc.CreateNode(XmlNodeType.Element, "FAVOURITEREPORT", null);
@@ -1845,7 +1845,7 @@ namespace PasswordPolicyCL
                 pathstr += "FavouriteReportUsers.xml";
                 if (!File.Exists(pathstr))
                 {
-                    CreateXMLfile(pathstr, "FAVOURITEREPORTUSERS");
+                    CreateXMLfile(pathstr, "DocumentElement");
                     XmlDocument doc = new XmlDocument();
                     doc.Load(pathstr);
                     XmlNode newel = doc.CreateNode(XmlNodeType.Element, "FAVOURITEREPORTUSERS", null);
@@ -1925,8 +1925,8 @@ namespace PasswordPolicyCL
         }
 
         /// <summary>
-        /// Appends a Mail record to MailSent.xml, creating the file with a Mail root if it does not
-        /// exist. IDs are not checked for duplicates.
+        /// Appends a Mail record to MailSent.xml, creating the file with a MailSent root if it does
+        /// not exist. IDs are not checked for duplicates.
         /// </summary>
         public bool insertXmlNodeMailSent(string path, MailSent createelement)
         {
@@ -1937,7 +1937,7 @@ namespace PasswordPolicyCL
                 pathstr += "MailSent.xml";
                 if (!File.Exists(pathstr))
                 {
-                    CreateXMLfile(pathstr, "Mail");
+                    CreateXMLfile(pathstr, "MailSent");
                     XmlDocument doc = new XmlDocument();
                     doc.Load(pathstr);
                     XmlNode newel = doc.CreateNode(XmlNodeType.Element, "Mail", null);
@@ -2109,7 +2109,7 @@ namespace PasswordPolicyCL
                     // The PendingMail subfolder must already exist. If it does not, CreateXMLfile
                     // logs the failure and the Load below throws, which is logged again, and false
                     // is returned.
-                    CreateXMLfile(pathstr, "PendingMails");
+                    CreateXMLfile(pathstr, "DocumentElement");
                     XmlDocument doc = new XmlDocument();
                     doc.Load(pathstr);
                     XmlNode newel = doc.CreateNode(XmlNodeType.Element, "Mail", null);
