@@ -1,6 +1,7 @@
 #!/usr/bin/env bash
 # services.sh start|stop: a private MariaDB (its own data folder under .run) loaded with the schema,
-# and the SQL Server stand-in, on 127.0.0.1 with the ports of settings.env.
+# the SQL Server stand-in, and the page's ASP.NET host (fastcgi-mono-server4 behind nginx), on
+# 127.0.0.1 with the ports of settings.env.
 set -euo pipefail
 cd "$(dirname "$0")"
 source settings.env
@@ -46,6 +47,42 @@ SQL
     dotnet stubs/SqlServer/bin/Debug/net10.0/SqlServer.dll > "$run/sqlserver.log" 2>&1 &
     echo $! > "$run/sqlserver.pid"
     wait_for_port "$SQLSERVER_PORT"
+    start_web
+}
+
+start_web() {
+    mkdir -p "$run/nginx"
+    MONO_IOMAP=all fastcgi-mono-server4 --applications=/:"$PWD/001_part" \
+        --socket=tcp:127.0.0.1:"$FASTCGI_PORT" > "$run/fastcgi.log" 2>&1 &
+    echo $! > "$run/fastcgi.pid"
+    cat > "$run/nginx/nginx.conf" <<CONF
+daemon off;
+pid $run/nginx/nginx.pid;
+error_log $run/nginx/error.log;
+events {}
+http {
+    access_log $run/nginx/access.log;
+    client_body_temp_path $run/nginx/body;
+    fastcgi_temp_path $run/nginx/fastcgi;
+    proxy_temp_path $run/nginx/proxy;
+    uwsgi_temp_path $run/nginx/uwsgi;
+    scgi_temp_path $run/nginx/scgi;
+    server {
+        listen 127.0.0.1:$HTTP_PORT;
+        root $PWD/001_part;
+        location / {
+            fastcgi_pass 127.0.0.1:$FASTCGI_PORT;
+            include /etc/nginx/fastcgi_params;
+            fastcgi_param SCRIPT_FILENAME \$document_root\$fastcgi_script_name;
+            fastcgi_param PATH_INFO "";
+        }
+    }
+}
+CONF
+    nginx -c "$run/nginx/nginx.conf" -p "$run/nginx" &
+    echo $! > "$run/web.pid"
+    wait_for_port "$FASTCGI_PORT"
+    wait_for_port "$HTTP_PORT"
 }
 
 "$1"

@@ -6,14 +6,15 @@ namespace PasswordPolicyCL
 {
     /// <summary>
     /// Error log of the password policy. The folder is the appSettings key
-    /// PasswordPolicyErrorLogFilePath, else the application's folder.
+    /// PasswordPolicyErrorLogFilePath (a relative folder lies in the application's folder), else
+    /// the application's folder.
     /// </summary>
     public static class PasswordPolicyLogger
     {
         public static string getPasswordPolicyErrorLogFilePath()
         {
             string path = ConfigurationManager.AppSettings["PasswordPolicyErrorLogFilePath"];
-            return string.IsNullOrEmpty(path) ? AppDomain.CurrentDomain.BaseDirectory : path;
+            return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, path ?? "");
         }
 
         /// <summary>
