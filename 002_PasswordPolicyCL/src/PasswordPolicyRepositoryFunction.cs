@@ -10,6 +10,7 @@ namespace PasswordPolicyCL
         /// </summary>
         public static DataTable getQuestions()
         {
+            // An instance reads the connection string from configuration into constr.
             new PasswordPolicyConnection();
             DataTable dt = new DataTable();
             using (SqlConnection con = new SqlConnection(PasswordPolicyConnection.constr))

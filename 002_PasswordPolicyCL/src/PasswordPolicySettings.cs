@@ -23,6 +23,7 @@ namespace PasswordPolicyCL
         /// </summary>
         private static int getIntSetting(string keyName)
         {
+            // An instance reads the connection string from configuration into constr.
             new PasswordPolicyConnection();
             using (SqlConnection con = new SqlConnection(PasswordPolicyConnection.constr))
             {
