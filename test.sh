@@ -4,13 +4,18 @@
 set -euo pipefail
 cd "$(dirname "$0")"
 bash build.sh
-runner=$(ls ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe)
 mkdir -p .run
 export MONO_IOMAP=all
 bash services.sh start
 trap "bash services.sh stop" EXIT
 status=0
-mono "$runner" tests/PasswordPolicyCL.Tests/bin/Debug/net48/PasswordPolicyCL.Tests.dll -noshadow -xml .run/results.xml || status=$?
+# The runner runs the tests in its default AppDomain, so that none is unloaded at the end (that
+# unload once hung under Mono), with the tests' App.config as its configuration.
+tests=tests/PasswordPolicyCL.Tests/bin/Debug/net48
+rm -rf .run/runner
+cp -r ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48 .run/runner
+cp $tests/PasswordPolicyCL.Tests.dll.config .run/runner/xunit.console.exe.config
+mono .run/runner/xunit.console.exe $tests/PasswordPolicyCL.Tests.dll -noappdomain -xml .run/results.xml || status=$?
 python3 - <<'PY'
 import xml.etree.ElementTree as ET
 a = ET.parse(".run/results.xml").getroot().find("assembly")
