@@ -19,7 +19,12 @@ wait_for_port() {
 stop() {
     for pidfile in "$run"/*.pid; do
         [ -f "$pidfile" ] || continue
-        kill "$(cat "$pidfile")" 2>/dev/null || true
+        pid=$(cat "$pidfile")
+        kill "$pid" 2>/dev/null || true
+        for _ in $(seq 100); do
+            case "$(ps -o stat= -p "$pid")" in ""|Z*) break ;; esac
+            sleep 0.2
+        done
         rm -f "$pidfile"
     done
 }
