@@ -159,25 +159,29 @@ public class TdsWriter
         Token(0xAA, w => { w.Int(number); w.Byte(1); w.Byte(16); w.UsVarChar(message); w.BVarChar(""); w.BVarChar(""); w.Int(1); });
     }
 
-    public void ColumnMetadata(MySqlDataReader reader)
+    /// <summary>Writes the result set's columns and returns their TYPE_INFO, for its rows.</summary>
+    public byte[][] ColumnMetadata(MySqlDataReader reader)
     {
+        byte[][] types = new byte[reader.FieldCount][];
         Byte(0x81);
         UShort(reader.FieldCount);
         for (int index = 0; index < reader.FieldCount; index++)
         {
+            types[index] = TypeInfoOf(reader.GetFieldType(index));
             Int(0);
             UShort(0x0001);
-            Bytes(TypeInfoOf(reader.GetFieldType(index)));
+            Bytes(types[index]);
             BVarChar(reader.GetName(index));
         }
+        return types;
     }
 
-    public void Row(MySqlDataReader reader)
+    public void Row(MySqlDataReader reader, byte[][] types)
     {
         Byte(0xD1);
-        for (int index = 0; index < reader.FieldCount; index++)
+        for (int index = 0; index < types.Length; index++)
         {
-            Value(TypeInfoOf(reader.GetFieldType(index)), reader.IsDBNull(index) ? null : reader.GetValue(index));
+            Value(types[index], reader.IsDBNull(index) ? null : reader.GetValue(index));
         }
     }
 

@@ -139,11 +139,11 @@ public class TdsSession
                 do
                 {
                     if (reader.FieldCount == 0) continue;
-                    reply.ColumnMetadata(reader);
+                    byte[][] types = reply.ColumnMetadata(reader);
                     long rows = 0;
                     for (; await reader.ReadAsync(); rows++)
                     {
-                        reply.Row(reader);
+                        reply.Row(reader, types);
                     }
                     reply.DoneToken(resultDone, TdsWriter.DoneMore | TdsWriter.DoneCount, SelectCommand, rows);
                 } while (await reader.NextResultAsync());
