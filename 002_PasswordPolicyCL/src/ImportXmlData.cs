@@ -2704,7 +2704,7 @@ namespace PasswordPolicyCL
 
 
                 // A new connection is opened on every call, and every read, insert, update and
-                // delete calls this method at least once.
+                // delete calls this method at least once. It is closed before the method returns.
                 conn.Open();
                 OdbcCommand command = new OdbcCommand();
                 command.CommandText = "select name from settings where id='SAPLMAILERPATH'";
@@ -2717,6 +2717,10 @@ namespace PasswordPolicyCL
             catch (Exception e)
             {
                 WriteToLog("Exception(getPath()):", e.ToString());
+            }
+            finally
+            {
+                if (conn != null) conn.Close();
             }
             return dstr;
         }

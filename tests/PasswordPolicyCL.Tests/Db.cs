@@ -24,5 +24,11 @@ namespace PasswordPolicyCL.Tests
                 return command.ExecuteScalar();
             }
         }
+
+        /// <summary>How many connections the application's user holds open in MariaDB.</summary>
+        public static int OpenConnections()
+        {
+            return System.Convert.ToInt32(Scalar("SELECT COUNT(*) FROM information_schema.PROCESSLIST WHERE USER = 'app'"));
+        }
     }
 }

@@ -139,6 +139,15 @@ namespace PasswordPolicyCL.Tests
         }
 
         [Fact]
+        public void TheStoresCloseTheirDatabaseConnections()
+        {
+            int open = Db.OpenConnections();
+            store.ReadToPendingMailXml();
+            store.ReadToMailSentXml();
+            Assert.InRange(Db.OpenConnections(), 0, open);
+        }
+
+        [Fact]
         public void MissingFilesReadAsEmptyLists()
         {
             Assert.Empty(store.ReadToFavouriteReportXml());
