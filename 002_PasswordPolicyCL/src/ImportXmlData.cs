@@ -899,9 +899,29 @@ namespace PasswordPolicyCL
 
 
 
+                    if (node.SelectSingleNode("MailBody").InnerText != "")
+                    {
+                        loginPassword.MailBody = node.SelectSingleNode("MailBody").InnerText;
+                    }
+
+                    if (node.SelectSingleNode("MailAs").InnerText != "")
+                    {
+                        loginPassword.MailAs = node.SelectSingleNode("MailAs").InnerText;
+                    }
+
                     if (node.SelectSingleNode("MailAttachmentsPath").InnerText != "")
                     {
                         loginPassword.MailAttachmentsPath = node.SelectSingleNode("MailAttachmentsPath").InnerText;
+                    }
+
+                    if (node.SelectSingleNode("SentOn").InnerText != "")
+                    {
+                        loginPassword.SentOn = node.SelectSingleNode("SentOn").InnerText;
+                    }
+
+                    if (node.SelectSingleNode("ZipAttachement").InnerText != "")
+                    {
+                        loginPassword.ZipAttachement = node.SelectSingleNode("ZipAttachement").InnerText;
                     }
 
                     list.Add(loginPassword);
@@ -1067,9 +1087,29 @@ namespace PasswordPolicyCL
                         loginPassword1.MailSubjet = node.SelectSingleNode("MailSubjet").InnerText;
                     }
 
+                    if (node.SelectSingleNode("MailBody").InnerText != "")
+                    {
+                        loginPassword1.MailBody = node.SelectSingleNode("MailBody").InnerText;
+                    }
+
+                    if (node.SelectSingleNode("MailAs").InnerText != "")
+                    {
+                        loginPassword1.MailAs = node.SelectSingleNode("MailAs").InnerText;
+                    }
+
                     if (node.SelectSingleNode("MailAttachmentsPath").InnerText != "")
                     {
                         loginPassword1.MailAttachmentsPath = node.SelectSingleNode("MailAttachmentsPath").InnerText;
+                    }
+
+                    if (node.SelectSingleNode("SentOn").InnerText != "")
+                    {
+                        loginPassword1.SentOn = node.SelectSingleNode("SentOn").InnerText;
+                    }
+
+                    if (node.SelectSingleNode("ZipAttachement").InnerText != "")
+                    {
+                        loginPassword1.ZipAttachement = node.SelectSingleNode("ZipAttachement").InnerText;
                     }
 
                     list.Add(loginPassword1);

@@ -93,18 +93,25 @@ namespace PasswordPolicyCL.Tests
         public void SentMailIsInsertedReadAndUpdated()
         {
             Assert.True(store.insertXmlNodeMailSent("", new ImportXmlData.MailSent { ID = "1", MailTo = "a@example.com", MailSubjet = "One" }));
-            Assert.True(store.insertXmlNodeMailSent("", new ImportXmlData.MailSent { ID = "2", MailTo = "b@example.com", MailSubjet = "Two" }));
-            Assert.True(store.updateXmlNodeMailSent("", new ImportXmlData.MailSent { ID = "2", MailTo = "c@example.com", MailSubjet = "Two again" }));
+            Assert.True(store.insertXmlNodeMailSent("", new ImportXmlData.MailSent { ID = "2", MailTo = "b@example.com", MailSubjet = "Two", MailBody = "Body two", SentOn = "2026-01-02" }));
+            ImportXmlData.MailSent second = store.ReadToMailSentXml().Last();
+            second.MailTo = "c@example.com";
+            Assert.True(store.updateXmlNodeMailSent("", second));
             Assert.Equal(new[] { "a@example.com", "c@example.com" }, store.ReadToMailSentXml().Select(mail => mail.MailTo));
+            Assert.Equal(new[] { "Body two", "2026-01-02" }, new[] { store.ReadToMailSentXml().Last().MailBody, store.ReadToMailSentXml().Last().SentOn });
         }
 
         [Fact]
         public void PendingMailIsInsertedReadAndUpdated()
         {
-            Assert.True(store.insertXmlNodePendingMail("", new ImportXmlData.PendingMailXML { ID = "1", MailTo = "a@example.com", MailSubjet = "One" }));
+            Assert.True(store.insertXmlNodePendingMail("", new ImportXmlData.PendingMailXML { ID = "1", MailTo = "a@example.com", MailSubjet = "One", MailBody = "Body one", MailAs = "HTML", ZipAttachement = "1" }));
             Assert.True(store.insertXmlNodePendingMail(folder, new ImportXmlData.PendingMailXML { ID = "2", MailTo = "b@example.com", MailSubjet = "Two" }));
-            Assert.True(store.updateXmlNodePendingMai("", new ImportXmlData.PenddingXml { ID = "1", MailTo = "a@example.com", MailSubjet = "One again" }));
+            ImportXmlData.PenddingXml first = store.ReadToPendingMailXml().First();
+            first.MailSubjet = "One again";
+            Assert.True(store.updateXmlNodePendingMai("", first));
             Assert.Equal(new[] { "One again", "Two" }, store.ReadToPendingMailXml().Select(mail => mail.MailSubjet));
+            first = store.ReadToPendingMailXml().First();
+            Assert.Equal(new[] { "Body one", "HTML", "1" }, new[] { first.MailBody, first.MailAs, first.ZipAttachement });
         }
 
         [Fact]
