@@ -191,7 +191,7 @@ END//
 
 CREATE PROCEDURE pr_AdminPasswordReset(IN userId VARCHAR(100), IN IpAddress VARCHAR(100), IN newPassword VARCHAR(100),
     IN MD5NewPassword VARCHAR(100), IN IsHoleModuleReset BOOLEAN, IN IsJALTELIOPortal BOOLEAN,
-    OUT Msg VARCHAR(800), OUT PageName VARCHAR(200), OUT EmailID VARCHAR(200), OUT MailMsg VARCHAR(200))
+    OUT Msg VARCHAR(800), OUT PageName VARCHAR(200), OUT EmailID VARCHAR(200), OUT MailMsg VARCHAR(2500))
 BEGIN
     IF NOT EXISTS (SELECT 1 FROM PAASSWORDPOLICY p WHERE p.LoginID = userId) THEN
         SET Msg = 'User does not exist in password policy.';

@@ -346,7 +346,7 @@ namespace PasswordPolicyCL
                         SqlParameter emailIDParam = new SqlParameter("@EmailID", SqlDbType.NVarChar, 200);
                         emailIDParam.Direction = ParameterDirection.Output;
                         cmd.Parameters.Add(emailIDParam);
-                        SqlParameter mailMsgParam = new SqlParameter("@MailMsg", SqlDbType.NVarChar, 200);
+                        SqlParameter mailMsgParam = new SqlParameter("@MailMsg", SqlDbType.NVarChar, 2500);
                         mailMsgParam.Direction = ParameterDirection.Output;
                         cmd.Parameters.Add(mailMsgParam);
                         cmd.CommandType = CommandType.StoredProcedure;
