@@ -95,7 +95,7 @@ namespace PasswordPolicyCL
                         cmd.ExecuteNonQuery();
                         Msg = Convert.ToString(msgParam.Value);
                         PageName = Convert.ToString(pageNameParam.Value);
-                        questionID = Convert.ToInt16(questionIDParam.Value);
+                        questionID = questionIDParam.Value == DBNull.Value ? 0 : Convert.ToInt32(questionIDParam.Value);
                         con.Close();
                         if (Msg.Contains("ERROR:")) throw new Exception(Msg);
                     }
