@@ -213,12 +213,14 @@ public class ForgotPassword : global::System.Web.UI.Page {
                     }
                     msg = "Please check email for new password.";
                 } else if (msg.Contains("User already exists")) {
+                    conn.Close();
                     Session["TempUserID"] = UserID;
                     Server.Transfer("SecurityQuestions.aspx");
                 }
             } else {
                 msg = "Invalid user";
             }
+            conn.Close();
             Session["ErrorMessagePasswordPoly"] = msg;
             pageName = "DynamicLogin.html";
             Response.Redirect(pageName);
@@ -254,6 +256,7 @@ public class ForgotPassword : global::System.Web.UI.Page {
         userCommand.Parameters.Add(new OdbcParameter("login", OdbcType.VarChar)).Value = UserID;
         userCommand.CommandTimeout = 0;
         userCommand.ExecuteNonQuery();
+        conn.Close();
         
         try {
             query = "Update PAASSWORDPOLICY set CURRENTPASSWORD='" + passwordHex + "' where LoginID = '" + UserID.Replace("'", "''") + "'";
@@ -339,6 +342,7 @@ public class ForgotPassword : global::System.Web.UI.Page {
             if (command.ExecuteScalar() != null) {
                 variableName = command.ExecuteScalar().ToString();
             }
+            connection.Close();
             ipAddress = Request.ServerVariables[variableName];
             if (ipAddress == "127.0.0.1" || ipAddress == null || ipAddress == "" || ipAddress == "::1") {
                 string hostName = Dns.GetHostName();

@@ -40,6 +40,21 @@ namespace PasswordPolicyCL.Tests
             Assert.Equal(md5, Db.Scalar("SELECT CURRENTPASSWORD FROM PAASSWORDPOLICY WHERE LoginID = ?", login));
         }
 
+        /// <summary>
+        /// Takes the step once, then three times more, each time asserting that it leaves no more
+        /// database connections open than before it.
+        /// </summary>
+        static void AssertLeavesNoConnectionOpen(Action step)
+        {
+            step();
+            for (int run = 0; run < 3; run++)
+            {
+                int open = Db.OpenConnections();
+                step();
+                Assert.InRange(Db.OpenConnections(), 0, open);
+            }
+        }
+
         static string PasswordIn(string mail) => System.Text.RegularExpressions.Regex.Match(mail, "password +is <b>([^<]+)</b>").Groups[1].Value;
 
         [Fact]
@@ -60,7 +75,7 @@ namespace PasswordPolicyCL.Tests
         {
             AddUser("webwrong", true, 2);
             ForgotPasswordOf("webwrong");
-            browser.Click("btnSubmitForgotPass", "Txtanswer", "Delhi");
+            AssertLeavesNoConnectionOpen(() => browser.Click("btnSubmitForgotPass", "Txtanswer", "Delhi"));
             Assert.Equal("Security answer is wrong.", browser.Text("lblmessage"));
             Assert.Equal(PasswordPolicyHelper.MD5Hash("Old#Pass1"), Db.Scalar("SELECT Password FROM usermaster WHERE Login = 'webwrong'"));
             browser.Click("btnResetForgotPass", "Txtanswer", "Delhi");
@@ -84,7 +99,7 @@ namespace PasswordPolicyCL.Tests
         public void AUserInThePolicyWithoutAQuestionSetsOne()
         {
             AddUser("webnoquestion", true, 0);
-            ForgotPasswordOf("webnoquestion");
+            AssertLeavesNoConnectionOpen(() => ForgotPasswordOf("webnoquestion"));
             Assert.Contains("<select name=\"ddlQuestion\"", browser.Page);
             browser.Click("btnSubmit", "ddlQuestion", "3", "txtAnswer", "Rex");
             Assert.Equal("Security question and answer saved successfully.", browser.Text("lblMessage"));
@@ -94,7 +109,7 @@ namespace PasswordPolicyCL.Tests
         [Fact]
         public void ALoginThatUsermasterLacksIsAnInvalidUser()
         {
-            ForgotPasswordOf("webnobody");
+            AssertLeavesNoConnectionOpen(() => ForgotPasswordOf("webnobody"));
             Assert.EndsWith("/DynamicLogin.html", browser.Address.AbsolutePath);
             Assert.Equal("Invalid user", browser.Text("lblMessage"));
         }
@@ -106,7 +121,7 @@ namespace PasswordPolicyCL.Tests
             Db.Scalar("UPDATE PPASSWORDPOLICYSETTINGS SET value = 'FALSE' WHERE KeyName = 'SEQURITYQUESTIONMANDATORY'");
             try
             {
-                ForgotPasswordOf("webplain");
+                AssertLeavesNoConnectionOpen(() => ForgotPasswordOf("webplain"));
             }
             finally
             {
