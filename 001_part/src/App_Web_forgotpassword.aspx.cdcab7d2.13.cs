@@ -234,7 +234,14 @@ public class ForgotPassword : global::System.Web.UI.Page {
         string query = "SELECT Emailid FROM USERMASTER WHERE Login = ?";
         OdbcCommand userCommand = new OdbcCommand(query, conn);
         userCommand.Parameters.Add(new OdbcParameter("login", OdbcType.VarChar)).Value = UserID;
-        emailID = userCommand.ExecuteScalar().ToString();
+        object email = userCommand.ExecuteScalar();
+        if (email == null) {
+            conn.Close();
+            Session["ErrorMessagePasswordPoly"] = "Invalid user";
+            Response.Redirect("DynamicLogin.html");
+            return;
+        }
+        emailID = email.ToString();
         query = "SELECT Name FROM USERMASTER WHERE Login = ?";
         userCommand = new OdbcCommand(query, conn);
         userCommand.Parameters.Add(new OdbcParameter("login", OdbcType.VarChar)).Value = UserID;

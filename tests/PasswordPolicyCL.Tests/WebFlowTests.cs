@@ -115,19 +115,21 @@ namespace PasswordPolicyCL.Tests
         }
 
         [Fact]
-        public void WithoutMandatoryQuestionsANewPasswordIsMailed()
+        public void WithoutMandatoryQuestionsANewPasswordIsMailedToAKnownLoginOnly()
         {
             AddUser("webplain", true, 0);
             Db.Scalar("UPDATE PPASSWORDPOLICYSETTINGS SET value = 'FALSE' WHERE KeyName = 'SEQURITYQUESTIONMANDATORY'");
             try
             {
                 AssertLeavesNoConnectionOpen(() => ForgotPasswordOf("webplain"));
+                Assert.Equal("Please check email for new password.", browser.Text("lblMessage"));
+                ForgotPasswordOf("webnobody");
             }
             finally
             {
                 Db.Scalar("UPDATE PPASSWORDPOLICYSETTINGS SET value = 'TRUE' WHERE KeyName = 'SEQURITYQUESTIONMANDATORY'");
             }
-            Assert.Equal("Please check email for new password.", browser.Text("lblMessage"));
+            Assert.Equal("Invalid user", browser.Text("lblMessage"));
             AssertStoresHoldTheMailedPassword("webplain", PasswordIn(QueuedMail("webplain")));
         }
     }
