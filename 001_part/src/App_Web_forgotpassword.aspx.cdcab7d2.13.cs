@@ -210,8 +210,8 @@ public class ForgotPassword : global::System.Web.UI.Page {
                         command.Parameters.Add(new OdbcParameter("login", OdbcType.VarChar)).Value = UserID;
                         command.CommandTimeout = 0;
                         command.ExecuteNonQuery();
+                        msg = "Please check email for new password.";
                     }
-                    msg = "Please check email for new password.";
                 } else if (msg.Contains("User already exists")) {
                     conn.Close();
                     Session["TempUserID"] = UserID;
