@@ -98,7 +98,8 @@ namespace PasswordPolicyCL.Tests
             second.MailTo = "c@example.com";
             Assert.True(store.updateXmlNodeMailSent("", second));
             Assert.Equal(new[] { "a@example.com", "c@example.com" }, store.ReadToMailSentXml().Select(mail => mail.MailTo));
-            Assert.Equal(new[] { "Body two", "2026-01-02" }, new[] { store.ReadToMailSentXml().Last().MailBody, store.ReadToMailSentXml().Last().SentOn });
+            second = store.ReadToMailSentXml().Last();
+            Assert.Equal(new[] { "Body two", "2026-01-02" }, new[] { second.MailBody, second.SentOn });
         }
 
         [Fact]
