@@ -46,7 +46,7 @@ CREATE USER 'app'@'localhost' IDENTIFIED BY 'app';
 GRANT ALL ON passwordpolicy.* TO 'app'@'%';
 GRANT ALL ON passwordpolicy.* TO 'app'@'localhost';
 SQL
-    mariadb --no-defaults -uroot --socket="$run/mariadb/sock" passwordpolicy < 002_PasswordPolicyCL/sql/schema.sql
+    mariadb --no-defaults -uroot --socket="$run/mariadb/sock" passwordpolicy < PasswordPolicyCL/sql/schema.sql
     mariadb --no-defaults -uroot --socket="$run/mariadb/sock" passwordpolicy \
         -e "UPDATE settings SET name='$run/mailer/' WHERE id='SAPLMAILERPATH'"
     dotnet stubs/SqlServer/bin/Debug/net10.0/SqlServer.dll > "$run/sqlserver.log" 2>&1 &
@@ -57,7 +57,7 @@ SQL
 
 start_web() {
     mkdir -p "$run/nginx"
-    MONO_IOMAP=all fastcgi-mono-server4 --applications=/:"$PWD/001_part" \
+    MONO_IOMAP=all fastcgi-mono-server4 --applications=/:"$PWD/ForgotPassword" \
         --socket=tcp:127.0.0.1:"$FASTCGI_PORT" > "$run/fastcgi.log" 2>&1 &
     echo $! > "$run/fastcgi.pid"
     cat > "$run/nginx/nginx.conf" <<CONF
@@ -74,7 +74,7 @@ http {
     scgi_temp_path $run/nginx/scgi;
     server {
         listen 127.0.0.1:$HTTP_PORT;
-        root $PWD/001_part;
+        root $PWD/ForgotPassword;
         location / {
             fastcgi_pass 127.0.0.1:$FASTCGI_PORT;
             include /etc/nginx/fastcgi_params;
