@@ -15,10 +15,10 @@ namespace PasswordPolicyCL
         public string pwdPolicyConStrName = string.Empty;
         public PasswordPolicyConnection()
         {
-            string abc = "PasswordPolicyDbConnStrNameKey";
-            if (!string.IsNullOrEmpty(ConfigurationManager.AppSettings[abc]))
+            string appSettingKey = "PasswordPolicyDbConnStrNameKey";
+            if (!string.IsNullOrEmpty(ConfigurationManager.AppSettings[appSettingKey]))
             {
-                pwdPolicyConStrName = ConfigurationManager.AppSettings[abc];
+                pwdPolicyConStrName = ConfigurationManager.AppSettings[appSettingKey];
                 // The named entry must exist under connectionStrings, or ToString on the null
                 // result throws.
                 constr = ConfigurationManager.ConnectionStrings[pwdPolicyConStrName].ToString();
@@ -36,10 +36,10 @@ namespace PasswordPolicyCL
         public string SelsalixConStrName = string.Empty;
         public SelsalixConnectionString()
         {
-            string abc = "CurrentDBConnStrNameKey";
-            if (!string.IsNullOrEmpty(ConfigurationManager.AppSettings[abc]))
+            string appSettingKey = "CurrentDBConnStrNameKey";
+            if (!string.IsNullOrEmpty(ConfigurationManager.AppSettings[appSettingKey]))
             {
-                SelsalixConStrName = ConfigurationManager.AppSettings[abc];
+                SelsalixConStrName = ConfigurationManager.AppSettings[appSettingKey];
                 constr = ConfigurationManager.ConnectionStrings[SelsalixConStrName].ToString();
             }
         }
