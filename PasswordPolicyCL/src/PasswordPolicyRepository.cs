@@ -324,8 +324,8 @@ namespace PasswordPolicyCL
         {
             try
             {
-                string NewPassowrd = PasswordPolicyHelper.GeneratePassword(PasswordPolicySettings.getTemperoryPasswordLength());
-                string newPass = PasswordPolicyHelper.MD5Hash(NewPassowrd);
+                string newPassword = PasswordPolicyHelper.GeneratePassword(PasswordPolicySettings.getTemperoryPasswordLength());
+                string newMD5Password = PasswordPolicyHelper.MD5Hash(newPassword);
                 string query = string.Format("pr_AdminPasswordReset");
                 using (SqlConnection con = new SqlConnection(constr))
                 {
@@ -333,8 +333,8 @@ namespace PasswordPolicyCL
                     {
                         cmd.Parameters.Add(new SqlParameter("@userId", SqlDbType.NVarChar)).Value = model.UserName;
                         cmd.Parameters.Add(new SqlParameter("@IpAddress", SqlDbType.NVarChar)).Value = model.IpAddress;
-                        cmd.Parameters.Add(new SqlParameter("@newPassword", SqlDbType.NVarChar)).Value = NewPassowrd;
-                        cmd.Parameters.Add(new SqlParameter("@MD5NewPassword", SqlDbType.NVarChar)).Value = newPass;
+                        cmd.Parameters.Add(new SqlParameter("@newPassword", SqlDbType.NVarChar)).Value = newPassword;
+                        cmd.Parameters.Add(new SqlParameter("@MD5NewPassword", SqlDbType.NVarChar)).Value = newMD5Password;
                         cmd.Parameters.Add(new SqlParameter("@IsHoleModuleReset", SqlDbType.Bit)).Value = model.isHoleModuleReset;
                         cmd.Parameters.Add(new SqlParameter("@IsJALTELIOPortal", SqlDbType.Bit)).Value = isJaltelioPortal;
                         SqlParameter msgParam = new SqlParameter("@Msg", SqlDbType.NVarChar, 800);
@@ -372,8 +372,8 @@ namespace PasswordPolicyCL
         {
             try
             {
-                string NewPassowrd = PasswordPolicyHelper.GeneratePassword(PasswordPolicySettings.getTemperoryPasswordLength());
-                string newPass = PasswordPolicyHelper.MD5Hash(NewPassowrd);
+                string newPassword = PasswordPolicyHelper.GeneratePassword(PasswordPolicySettings.getTemperoryPasswordLength());
+                string newMD5Password = PasswordPolicyHelper.MD5Hash(newPassword);
                 string query = string.Format("pr_ForgotPassword");
                 using (SqlConnection con = new SqlConnection(constr))
                 {
@@ -383,8 +383,8 @@ namespace PasswordPolicyCL
                         cmd.Parameters.Add(new SqlParameter("@QuestionID", SqlDbType.NVarChar)).Value = model.QuestionId;
                         cmd.Parameters.Add(new SqlParameter("@SecurityAnswer", SqlDbType.NVarChar)).Value = model.SecurityAnswer;
                         cmd.Parameters.Add(new SqlParameter("@IpAddress", SqlDbType.NVarChar)).Value = model.IpAddress;
-                        cmd.Parameters.Add(new SqlParameter("@newPassword", SqlDbType.NVarChar)).Value = NewPassowrd;
-                        cmd.Parameters.Add(new SqlParameter("@MD5NewPassword", SqlDbType.NVarChar)).Value = newPass;
+                        cmd.Parameters.Add(new SqlParameter("@newPassword", SqlDbType.NVarChar)).Value = newPassword;
+                        cmd.Parameters.Add(new SqlParameter("@MD5NewPassword", SqlDbType.NVarChar)).Value = newMD5Password;
                         cmd.Parameters.Add(new SqlParameter("@IsJALTELIOPortal", SqlDbType.Bit)).Value = isJaltelioPortal;
                         SqlParameter msgParam = new SqlParameter("@Msg", SqlDbType.NVarChar, 800);
                         msgParam.Direction = ParameterDirection.Output;
