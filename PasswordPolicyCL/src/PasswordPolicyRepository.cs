@@ -74,7 +74,7 @@ namespace PasswordPolicyCL
             try
             {
 
-                string query = string.Format("pr_GetSecurityQuestionOfUser");
+                string query = "pr_GetSecurityQuestionOfUser";
                 using (SqlConnection con = new SqlConnection(constr))
                 {
                     using (SqlCommand cmd = new SqlCommand(query, con))
@@ -157,7 +157,7 @@ namespace PasswordPolicyCL
             try
             {
 
-                string query = string.Format("pr_LoginWithPasswordPolicy");
+                string query = "pr_LoginWithPasswordPolicy";
                 string MD5Password = PasswordPolicyHelper.MD5Hash(model.Password);
                 bool checkFollowPasswordPolicy = PasswordPolicyHelper.CheckPasswordPolicy(model.Password);
                 using (SqlConnection con = new SqlConnection(constr))
@@ -199,7 +199,7 @@ namespace PasswordPolicyCL
             {
                 bool checkFollowPasswordPolicy = PasswordPolicyHelper.CheckPasswordPolicy(model.NewPassword);
                 if (!checkFollowPasswordPolicy) throw new Exception("Password does not follows password policy!");
-                string query = string.Format("pr_PwdPolicy_ChangePassword");
+                string query = "pr_PwdPolicy_ChangePassword";
                 string oldMD5Password = PasswordPolicyHelper.MD5Hash(model.CurrentPassword);
                 string newMD5Password = PasswordPolicyHelper.MD5Hash(model.NewPassword);
                 using (SqlConnection con = new SqlConnection(constr))
@@ -326,7 +326,7 @@ namespace PasswordPolicyCL
             {
                 string newPassword = PasswordPolicyHelper.GeneratePassword(PasswordPolicySettings.getTemperoryPasswordLength());
                 string newMD5Password = PasswordPolicyHelper.MD5Hash(newPassword);
-                string query = string.Format("pr_AdminPasswordReset");
+                string query = "pr_AdminPasswordReset";
                 using (SqlConnection con = new SqlConnection(constr))
                 {
                     using (SqlCommand cmd = new SqlCommand(query, con))
@@ -374,7 +374,7 @@ namespace PasswordPolicyCL
             {
                 string newPassword = PasswordPolicyHelper.GeneratePassword(PasswordPolicySettings.getTemperoryPasswordLength());
                 string newMD5Password = PasswordPolicyHelper.MD5Hash(newPassword);
-                string query = string.Format("pr_ForgotPassword");
+                string query = "pr_ForgotPassword";
                 using (SqlConnection con = new SqlConnection(constr))
                 {
                     using (SqlCommand cmd = new SqlCommand(query, con))
@@ -424,7 +424,7 @@ namespace PasswordPolicyCL
             DataTable dt = new DataTable();
             try
             {
-                string query = string.Format("pr_GetExpiredUserDetails");
+                string query = "pr_GetExpiredUserDetails";
                 using (SqlConnection con = new SqlConnection(constr))
                 {
                     using (SqlCommand cmd = new SqlCommand(query, con))
@@ -476,14 +476,12 @@ namespace PasswordPolicyCL
 
         public string ExtendExpiryDateOfUsers(string UserIds)
         {
-            string msg = string.Empty;
             try
             {
                 if (!string.IsNullOrEmpty(UserIds))
                 {
 
-                    List<string> userIDsList = new List<string>();
-                    userIDsList = UserIds.Split(',').ToList();
+                    List<string> userIDsList = UserIds.Split(',').ToList();
                     string Users = string.Empty;
                     List<SqlParameter> userParams = new List<SqlParameter>();
                     int index = 0;
@@ -498,14 +496,13 @@ namespace PasswordPolicyCL
                     if (ExtendExpiryDays > 0)
                     {
                         string query = string.Format("UPDATE [PAASSWORDPOLICY] SET EXPIRYDATE=DATEADD(DAY,{0},GETDATE()) WHERE EXPIRYDATE IS NOT NULL AND EXPIRYDATE<=GETDATE() AND USERID IN({1})", ExtendExpiryDays, Users);
-                        int x;
                         using (SqlConnection con = new SqlConnection(constr))
                         {
                             using (SqlCommand cmd = new SqlCommand(query, con))
                             {
                                 cmd.Parameters.AddRange(userParams.ToArray());
                                 con.Open();
-                                x = cmd.ExecuteNonQuery();
+                                cmd.ExecuteNonQuery();
                                 con.Close();
                             }
                         }
