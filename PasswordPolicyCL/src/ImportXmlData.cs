@@ -702,7 +702,6 @@ namespace PasswordPolicyCL
         public List<FavouriteReport> ReadToFavouriteReportXml()
         {
             List<FavouriteReport> list = new List<FavouriteReport>();
-            FavouriteReport loginPassword = new FavouriteReport();
             try
             {
                 pathstr = getPath();
@@ -719,102 +718,102 @@ namespace PasswordPolicyCL
                 XmlNodeList xn = doc.SelectNodes("/DocumentElement/FAVOURITEREPORT");
                 foreach (XmlNode node in xn)
                 {
-                    FavouriteReport loginPassword1 = new FavouriteReport();
+                    FavouriteReport report = new FavouriteReport();
                     // Counter is an instance field that is never reset, so it counts nodes across
                     // every call on this instance.
                     Counter++;
 
                     // Id is copied even when empty. Every other field is left null when its
                     // element is empty.
-                    loginPassword1.Id = node.SelectSingleNode("Id").InnerText;
+                    report.Id = node.SelectSingleNode("Id").InnerText;
 
                     if (node.SelectSingleNode("ControlId").InnerText != "")
                     {
-                        loginPassword1.ControlId = node.SelectSingleNode("ControlId").InnerText;
+                        report.ControlId = node.SelectSingleNode("ControlId").InnerText;
                     }
 
                     if (node.SelectSingleNode("UserId").InnerText != "")
                     {
-                        loginPassword1.UserId = node.SelectSingleNode("UserId").InnerText;
+                        report.UserId = node.SelectSingleNode("UserId").InnerText;
                     }
 
                     if (node.SelectSingleNode("ReportTitle").InnerText != "")
                     {
-                        loginPassword1.ReportTitle = node.SelectSingleNode("ReportTitle").InnerText;
+                        report.ReportTitle = node.SelectSingleNode("ReportTitle").InnerText;
                     }
 
                     if (node.SelectSingleNode("Criteria").InnerText != "")
                     {
-                        loginPassword1.Criteria = node.SelectSingleNode("Criteria").InnerText;
+                        report.Criteria = node.SelectSingleNode("Criteria").InnerText;
                     }
 
                     if (node.SelectSingleNode("Format").InnerText != "")
                     {
-                        loginPassword1.Format = node.SelectSingleNode("Format").InnerText;
+                        report.Format = node.SelectSingleNode("Format").InnerText;
                     }
 
                     if (node.SelectSingleNode("Action").InnerText != "")
                     {
-                        loginPassword1.Action = node.SelectSingleNode("Action").InnerText;
+                        report.Action = node.SelectSingleNode("Action").InnerText;
                     }
 
                     if (node.SelectSingleNode("Frequency").InnerText != "")
                     {
-                        loginPassword1.Frequency = node.SelectSingleNode("Frequency").InnerText;
+                        report.Frequency = node.SelectSingleNode("Frequency").InnerText;
                     }
 
                     if (node.SelectSingleNode("ExecutedOn").InnerText != "")
                     {
-                        loginPassword1.ExecutedOn = node.SelectSingleNode("ExecutedOn").InnerText;
+                        report.ExecutedOn = node.SelectSingleNode("ExecutedOn").InnerText;
                     }
 
                     if (node.SelectSingleNode("Executeperuser").InnerText != "")
                     {
-                        loginPassword1.ExecutePerUser = node.SelectSingleNode("Executeperuser").InnerText;
+                        report.ExecutePerUser = node.SelectSingleNode("Executeperuser").InnerText;
                     }
 
                     if (node.SelectSingleNode("IsCompanyDashboard").InnerText != "")
                     {
-                        loginPassword1.IsCompanyDashboard = node.SelectSingleNode("IsCompanyDashboard").InnerText;
+                        report.IsCompanyDashboard = node.SelectSingleNode("IsCompanyDashboard").InnerText;
                     }
 
                     if (node.SelectSingleNode("SendMailAs").InnerText != "")
                     {
-                        loginPassword1.SendMailAs = node.SelectSingleNode("SendMailAs").InnerText;
+                        report.SendMailAs = node.SelectSingleNode("SendMailAs").InnerText;
                     }
 
                     if (node.SelectSingleNode("DayFrequency").InnerText != "")
                     {
-                        loginPassword1.DayFrequency = node.SelectSingleNode("DayFrequency").InnerText;
+                        report.DayFrequency = node.SelectSingleNode("DayFrequency").InnerText;
                     }
 
                     if (node.SelectSingleNode("SendAt").InnerText != "")
                     {
-                        loginPassword1.SendAt = node.SelectSingleNode("SendAt").InnerText;
+                        report.SendAt = node.SelectSingleNode("SendAt").InnerText;
                     }
 
                     if (node.SelectSingleNode("TimeFrequency").InnerText != "")
                     {
-                        loginPassword1.TimeFrequency = node.SelectSingleNode("TimeFrequency").InnerText;
+                        report.TimeFrequency = node.SelectSingleNode("TimeFrequency").InnerText;
                     }
 
                     if (node.SelectSingleNode("StartEndTime").InnerText != "")
                     {
-                        loginPassword1.StartEndTime = node.SelectSingleNode("StartEndTime").InnerText;
+                        report.StartEndTime = node.SelectSingleNode("StartEndTime").InnerText;
                     }
 
                     if (node.SelectSingleNode("CriteriaControlValue").InnerText != "")
                     {
-                        loginPassword1.CriteriaControlValue = node.SelectSingleNode("CriteriaControlValue").InnerText;
+                        report.CriteriaControlValue = node.SelectSingleNode("CriteriaControlValue").InnerText;
                     }
                     else
                     {
                         // CriteriaControlValue is the one field that becomes an empty string
                         // rather than staying null when its element is blank.
-                        loginPassword1.CriteriaControlValue = string.Empty;
+                        report.CriteriaControlValue = string.Empty;
                     }
 
-                    list.Add(loginPassword1);
+                    list.Add(report);
                 }
             }
             catch (Exception e)
@@ -851,80 +850,80 @@ namespace PasswordPolicyCL
 
                 foreach (XmlNode node in xn)
                 {
-                    MailSent loginPassword = new MailSent();
+                    MailSent mail = new MailSent();
 
-                    loginPassword.ID = node.SelectSingleNode("ID").InnerText;
+                    mail.ID = node.SelectSingleNode("ID").InnerText;
 
                     if (node.SelectSingleNode("ScheduledDateTime").InnerText != "")
                     {
-                        loginPassword.ScheduledDateTime = node.SelectSingleNode("ScheduledDateTime").InnerText;
+                        mail.ScheduledDateTime = node.SelectSingleNode("ScheduledDateTime").InnerText;
                     }
 
                     if (node.SelectSingleNode("MailFrom").InnerText != "")
                     {
-                        loginPassword.MailFor = node.SelectSingleNode("MailFrom").InnerText;
+                        mail.MailFor = node.SelectSingleNode("MailFrom").InnerText;
                     }
 
                     if (node.SelectSingleNode("MailTo").InnerText != "")
                     {
-                        loginPassword.MailTo = node.SelectSingleNode("MailTo").InnerText;
+                        mail.MailTo = node.SelectSingleNode("MailTo").InnerText;
                     }
 
                     if (node.SelectSingleNode("MailCC").InnerText != "")
                     {
-                        loginPassword.MailCC = node.SelectSingleNode("MailCC").InnerText;
+                        mail.MailCC = node.SelectSingleNode("MailCC").InnerText;
                     }
 
                     if (node.SelectSingleNode("MailBCC").InnerText != "")
                     {
-                        loginPassword.MailBCC = node.SelectSingleNode("MailBCC").InnerText;
+                        mail.MailBCC = node.SelectSingleNode("MailBCC").InnerText;
                     }
 
 
                     if (node.SelectSingleNode("MailBodyFormat").InnerText != "")
                     {
-                        loginPassword.MailBodyFormat = node.SelectSingleNode("MailBodyFormat").InnerText;
+                        mail.MailBodyFormat = node.SelectSingleNode("MailBodyFormat").InnerText;
                     }
 
 
                     if (node.SelectSingleNode("MailImportance").InnerText != "")
                     {
-                        loginPassword.MailImportance = node.SelectSingleNode("MailImportance").InnerText;
+                        mail.MailImportance = node.SelectSingleNode("MailImportance").InnerText;
                     }
 
                     if (node.SelectSingleNode("MailSubjet").InnerText != "")
                     {
-                        loginPassword.MailSubjet = node.SelectSingleNode("MailSubjet").InnerText;
+                        mail.MailSubjet = node.SelectSingleNode("MailSubjet").InnerText;
                     }
 
 
 
                     if (node.SelectSingleNode("MailBody").InnerText != "")
                     {
-                        loginPassword.MailBody = node.SelectSingleNode("MailBody").InnerText;
+                        mail.MailBody = node.SelectSingleNode("MailBody").InnerText;
                     }
 
                     if (node.SelectSingleNode("MailAs").InnerText != "")
                     {
-                        loginPassword.MailAs = node.SelectSingleNode("MailAs").InnerText;
+                        mail.MailAs = node.SelectSingleNode("MailAs").InnerText;
                     }
 
                     if (node.SelectSingleNode("MailAttachmentsPath").InnerText != "")
                     {
-                        loginPassword.MailAttachmentsPath = node.SelectSingleNode("MailAttachmentsPath").InnerText;
+                        mail.MailAttachmentsPath = node.SelectSingleNode("MailAttachmentsPath").InnerText;
                     }
 
                     if (node.SelectSingleNode("SentOn").InnerText != "")
                     {
-                        loginPassword.SentOn = node.SelectSingleNode("SentOn").InnerText;
+                        mail.SentOn = node.SelectSingleNode("SentOn").InnerText;
                     }
 
                     if (node.SelectSingleNode("ZipAttachement").InnerText != "")
                     {
-                        loginPassword.ZipAttachement = node.SelectSingleNode("ZipAttachement").InnerText;
+                        mail.ZipAttachement = node.SelectSingleNode("ZipAttachement").InnerText;
                     }
 
-                    list.Add(loginPassword);
+                    list.Add(mail);
                 }
             }
             catch (Exception ex)
@@ -955,51 +954,51 @@ namespace PasswordPolicyCL
 
                     foreach (XmlNode node in xn)
                     {
-                        PenddingTelegram loginPassword = new PenddingTelegram();
+                        PenddingTelegram telegram = new PenddingTelegram();
 
                         // Empty elements leave the matching property null. A missing element
                         // throws, which is logged, and the records read so far are returned.
                         if (node.SelectSingleNode("TelegramID").InnerText != "")
                         {
-                            loginPassword.TelegramID = node.SelectSingleNode("TelegramID").InnerText;
+                            telegram.TelegramID = node.SelectSingleNode("TelegramID").InnerText;
                         }
                         if (node.SelectSingleNode("MOBILE").InnerText != "")
                         {
-                            loginPassword.MOBILE = node.SelectSingleNode("MOBILE").InnerText;
+                            telegram.MOBILE = node.SelectSingleNode("MOBILE").InnerText;
                         }
                         if (node.SelectSingleNode("MESSAGE").InnerText != "")
                         {
-                            loginPassword.MESSAGE = node.SelectSingleNode("MESSAGE").InnerText;
+                            telegram.MESSAGE = node.SelectSingleNode("MESSAGE").InnerText;
                         }
                         if (node.SelectSingleNode("FLAG").InnerText != "")
                         {
-                            loginPassword.FLAG = node.SelectSingleNode("FLAG").InnerText;
+                            telegram.FLAG = node.SelectSingleNode("FLAG").InnerText;
                         }
                         if (node.SelectSingleNode("DATE").InnerText != "")
                         {
-                            loginPassword.DATE = node.SelectSingleNode("DATE").InnerText;
+                            telegram.DATE = node.SelectSingleNode("DATE").InnerText;
                         }
                         if (node.SelectSingleNode("SCHEDULERDATE").InnerText != "")
                         {
-                            loginPassword.SCHEDULERDATE = node.SelectSingleNode("SCHEDULERDATE").InnerText;
+                            telegram.SCHEDULERDATE = node.SelectSingleNode("SCHEDULERDATE").InnerText;
                         }
                         if (node.SelectSingleNode("PENDINGFLAG").InnerText != "")
                         {
-                            loginPassword.PENDINGFLAG = node.SelectSingleNode("PENDINGFLAG").InnerText;
+                            telegram.PENDINGFLAG = node.SelectSingleNode("PENDINGFLAG").InnerText;
                         }
                         if (node.SelectSingleNode("EXPIRYDATE").InnerText != "")
                         {
-                            loginPassword.EXPIRYDATE = node.SelectSingleNode("EXPIRYDATE").InnerText;
+                            telegram.EXPIRYDATE = node.SelectSingleNode("EXPIRYDATE").InnerText;
                         }
                         if (node.SelectSingleNode("TOKENID").InnerText != "")
                         {
-                            loginPassword.TOKENID = node.SelectSingleNode("TOKENID").InnerText;
+                            telegram.TOKENID = node.SelectSingleNode("TOKENID").InnerText;
                         }
                         if (node.SelectSingleNode("CHATID").InnerText != "")
                         {
-                            loginPassword.CHATID = node.SelectSingleNode("CHATID").InnerText;
+                            telegram.CHATID = node.SelectSingleNode("CHATID").InnerText;
                         }
-                        list.Add(loginPassword);
+                        list.Add(telegram);
                     }
 
                 }
@@ -1024,7 +1023,6 @@ namespace PasswordPolicyCL
         public List<PenddingXml> ReadToPendingMailXml()
         {
             List<PenddingXml> list = new List<PenddingXml>();
-            PenddingXml loginPassword = new PenddingXml();
             try
             {
                 pathstr = getPath();
@@ -1040,79 +1038,79 @@ namespace PasswordPolicyCL
                 XmlNodeList xn = doc.SelectNodes("/DocumentElement/Mail");
                 foreach (XmlNode node in xn)
                 {
-                    PenddingXml loginPassword1 = new PenddingXml();
+                    PenddingXml mail = new PenddingXml();
 
 
-                    loginPassword1.ID = node.SelectSingleNode("ID").InnerText;
+                    mail.ID = node.SelectSingleNode("ID").InnerText;
 
                     if (node.SelectSingleNode("ScheduledDateTime").InnerText != "")
                     {
-                        loginPassword1.ScheduledDateTime = node.SelectSingleNode("ScheduledDateTime").InnerText;
+                        mail.ScheduledDateTime = node.SelectSingleNode("ScheduledDateTime").InnerText;
                     }
 
                     if (node.SelectSingleNode("MailFrom").InnerText != "")
                     {
-                        loginPassword1.MailForm = node.SelectSingleNode("MailFrom").InnerText;
+                        mail.MailForm = node.SelectSingleNode("MailFrom").InnerText;
                     }
 
                     if (node.SelectSingleNode("MailTo").InnerText != "")
                     {
-                        loginPassword1.MailTo = node.SelectSingleNode("MailTo").InnerText;
+                        mail.MailTo = node.SelectSingleNode("MailTo").InnerText;
                     }
                     if (node.SelectSingleNode("MailCC").InnerText != "")
                     {
-                        loginPassword1.MailCC = node.SelectSingleNode("MailCC").InnerText;
+                        mail.MailCC = node.SelectSingleNode("MailCC").InnerText;
                     }
 
                     if (node.SelectSingleNode("MailBCC").InnerText != "")
                     {
-                        loginPassword1.MailBCC = node.SelectSingleNode("MailBCC").InnerText;
+                        mail.MailBCC = node.SelectSingleNode("MailBCC").InnerText;
                     }
 
 
                     if (node.SelectSingleNode("MailBodyFormat").InnerText != "")
                     {
-                        loginPassword1.MailBodyFormat = node.SelectSingleNode("MailBodyFormat").InnerText;
+                        mail.MailBodyFormat = node.SelectSingleNode("MailBodyFormat").InnerText;
                     }
 
 
                     if (node.SelectSingleNode("MailImportance").InnerText != "")
                     {
-                        loginPassword1.MailImportance = node.SelectSingleNode("MailImportance").InnerText;
+                        mail.MailImportance = node.SelectSingleNode("MailImportance").InnerText;
                     }
 
 
                     if (node.SelectSingleNode("MailSubjet").InnerText != "")
                     {
-                        loginPassword1.MailSubjet = node.SelectSingleNode("MailSubjet").InnerText;
+                        mail.MailSubjet = node.SelectSingleNode("MailSubjet").InnerText;
                     }
 
                     if (node.SelectSingleNode("MailBody").InnerText != "")
                     {
-                        loginPassword1.MailBody = node.SelectSingleNode("MailBody").InnerText;
+                        mail.MailBody = node.SelectSingleNode("MailBody").InnerText;
                     }
 
                     if (node.SelectSingleNode("MailAs").InnerText != "")
                     {
-                        loginPassword1.MailAs = node.SelectSingleNode("MailAs").InnerText;
+                        mail.MailAs = node.SelectSingleNode("MailAs").InnerText;
                     }
 
                     if (node.SelectSingleNode("MailAttachmentsPath").InnerText != "")
                     {
-                        loginPassword1.MailAttachmentsPath = node.SelectSingleNode("MailAttachmentsPath").InnerText;
+                        mail.MailAttachmentsPath = node.SelectSingleNode("MailAttachmentsPath").InnerText;
                     }
 
                     if (node.SelectSingleNode("SentOn").InnerText != "")
                     {
-                        loginPassword1.SentOn = node.SelectSingleNode("SentOn").InnerText;
+                        mail.SentOn = node.SelectSingleNode("SentOn").InnerText;
                     }
 
                     if (node.SelectSingleNode("ZipAttachement").InnerText != "")
                     {
-                        loginPassword1.ZipAttachement = node.SelectSingleNode("ZipAttachement").InnerText;
+                        mail.ZipAttachement = node.SelectSingleNode("ZipAttachement").InnerText;
                     }
 
-                    list.Add(loginPassword1);
+                    list.Add(mail);
                 }
             }
             catch (Exception e)
@@ -1134,7 +1132,6 @@ namespace PasswordPolicyCL
         {
 
             List<PenddingSMSXml> list = new List<PenddingSMSXml>();
-            PenddingSMSXml loginPassword = new PenddingSMSXml();
             try
             {
                 pathstr = getPath();
@@ -1150,49 +1147,49 @@ namespace PasswordPolicyCL
                 XmlNodeList xn = doc.SelectNodes("/PendingSMS/SMS");
                 foreach (XmlNode node in xn)
                 {
-                    PenddingSMSXml loginPassword1 = new PenddingSMSXml();
+                    PenddingSMSXml sms = new PenddingSMSXml();
 
 
-                    loginPassword1.SMSID = node.SelectSingleNode("SMSID").InnerText;
+                    sms.SMSID = node.SelectSingleNode("SMSID").InnerText;
 
                     if (node.SelectSingleNode("MOBILE").InnerText != "")
                     {
-                        loginPassword1.MOBILE = node.SelectSingleNode("MOBILE").InnerText;
+                        sms.MOBILE = node.SelectSingleNode("MOBILE").InnerText;
                     }
                     if (node.SelectSingleNode("MSG").InnerText != "")
                     {
-                        loginPassword1.MSG = node.SelectSingleNode("MSG").InnerText;
+                        sms.MSG = node.SelectSingleNode("MSG").InnerText;
                     }
                     if (node.SelectSingleNode("FLAG").InnerText != "")
                     {
-                        loginPassword1.FLAG = node.SelectSingleNode("FLAG").InnerText;
+                        sms.FLAG = node.SelectSingleNode("FLAG").InnerText;
                     }
 
                     if (node.SelectSingleNode("DATE").InnerText != "")
                     {
-                        loginPassword1.DATE = node.SelectSingleNode("DATE").InnerText;
+                        sms.DATE = node.SelectSingleNode("DATE").InnerText;
                     }
 
 
                     if (node.SelectSingleNode("SCHEDULERDATE").InnerText != "")
                     {
-                        loginPassword1.SCHEDULERDATE = node.SelectSingleNode("SCHEDULERDATE").InnerText;
+                        sms.SCHEDULERDATE = node.SelectSingleNode("SCHEDULERDATE").InnerText;
                     }
 
                     if (node.SelectSingleNode("PENDINGFLAG").InnerText != "")
                     {
-                        loginPassword1.PENDINGFLAG = node.SelectSingleNode("PENDINGFLAG").InnerText;
+                        sms.PENDINGFLAG = node.SelectSingleNode("PENDINGFLAG").InnerText;
                     }
 
 
                     if (node.SelectSingleNode("EXPIRYDATE").InnerText != "")
                     {
-                        loginPassword1.EXPIRYDATE = node.SelectSingleNode("EXPIRYDATE").InnerText;
+                        sms.EXPIRYDATE = node.SelectSingleNode("EXPIRYDATE").InnerText;
                     }
 
 
 
-                    list.Add(loginPassword1);
+                    list.Add(sms);
                 }
             }
             catch (Exception e)
@@ -1223,34 +1220,34 @@ namespace PasswordPolicyCL
                 XmlNodeList xn = doc.SelectNodes("/DocumentElement/FAVOURITEREPORTUSERS");
                 foreach (XmlNode node in xn)
                 {
-                    FavouriteReportUsers loginPassword = new FavouriteReportUsers();
+                    FavouriteReportUsers reportUser = new FavouriteReportUsers();
 
-                    loginPassword.UserId = node.SelectSingleNode("UserId").InnerText;
+                    reportUser.UserId = node.SelectSingleNode("UserId").InnerText;
                     if (node.SelectSingleNode("FavouriteId").InnerText != "")
                     {
-                        loginPassword.FavouriteId = node.SelectSingleNode("FavouriteId").InnerText;
+                        reportUser.FavouriteId = node.SelectSingleNode("FavouriteId").InnerText;
                     }
                     if (node.SelectSingleNode("IsDashboard").InnerText != "")
                     {
-                        loginPassword.IsDashboard = node.SelectSingleNode("IsDashboard").InnerText;
+                        reportUser.IsDashboard = node.SelectSingleNode("IsDashboard").InnerText;
                     }
 
                     if (node.SelectSingleNode("GraphType").InnerText != "")
                     {
-                        loginPassword.GraphType = node.SelectSingleNode("GraphType").InnerText;
+                        reportUser.GraphType = node.SelectSingleNode("GraphType").InnerText;
                     }
 
                     if (node.SelectSingleNode("IsPreProcessed").InnerText != "")
                     {
-                        loginPassword.IsPreProcessed = node.SelectSingleNode("IsPreProcessed").InnerText;
+                        reportUser.IsPreProcessed = node.SelectSingleNode("IsPreProcessed").InnerText;
                     }
                     if (node.SelectSingleNode("DisplayOrder").InnerText != "")
                     {
-                        loginPassword.DisplayOrder = node.SelectSingleNode("DisplayOrder").InnerText;
+                        reportUser.DisplayOrder = node.SelectSingleNode("DisplayOrder").InnerText;
                     }
 
 
-                    list.Add(loginPassword);
+                    list.Add(reportUser);
                 }
             }
             catch (Exception e)
