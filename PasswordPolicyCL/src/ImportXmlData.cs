@@ -1341,7 +1341,7 @@ namespace PasswordPolicyCL
         {
             pathstr = getPath();
             pathstr += "FavouriteReport.xml";
-            bool blnOrder = false;
+            bool isSaved = false;
             if (File.Exists(pathstr))
             {
 
@@ -1413,7 +1413,7 @@ namespace PasswordPolicyCL
                             // The file is saved inside the loop. With duplicate Ids, every
                             // matching record is updated and the file is written once per match.
                             doc.Save(pathstr);
-                            blnOrder = true;
+                            isSaved = true;
                         }
                     }
                 }
@@ -1426,7 +1426,7 @@ namespace PasswordPolicyCL
             {
                 WriteToLog("updateXmlNodeFavouriteReport()", "FavouriteReport.xml does not exists at given path");
             }
-            return blnOrder;
+            return isSaved;
         }
         /// <summary>
         /// Returns true only if a matching node was found and saved. Nothing is written when no
@@ -1436,7 +1436,7 @@ namespace PasswordPolicyCL
         {
             pathstr = getPath();
             pathstr += "FavouriteReportUsers.xml";
-            bool blnOrder = false;
+            bool isSaved = false;
             if (File.Exists(pathstr))
             {
                 try
@@ -1458,7 +1458,7 @@ namespace PasswordPolicyCL
 
 
                             doc.Save(pathstr);
-                            blnOrder = true;
+                            isSaved = true;
                         }
                     }
                 }
@@ -1471,7 +1471,7 @@ namespace PasswordPolicyCL
             {
                 WriteToLog("UpdateXmlNodeFavouriteReportUsers()", "FavouriteReportUsers.xml does not exists at given path");
             }
-            return blnOrder;
+            return isSaved;
         }
 
         /// <summary>
@@ -1482,7 +1482,7 @@ namespace PasswordPolicyCL
         {
             pathstr = getPath();
             pathstr += @"\PendingMail\PendingMail.xml";
-            bool blnOrder = false;
+            bool isSaved = false;
             if (File.Exists(pathstr))
             {
                 try
@@ -1512,7 +1512,7 @@ namespace PasswordPolicyCL
                             node.SelectSingleNode("ZipAttachement").InnerText = UpdateElement.ZipAttachement;
 
                             doc.Save(pathstr);
-                            blnOrder = true;
+                            isSaved = true;
                         }
                     }
                 }
@@ -1525,7 +1525,7 @@ namespace PasswordPolicyCL
             {
                 WriteToLog("updateXmlNodePendingMai()", "PenddingXml.xml does not exists at given path");
             }
-            return blnOrder;
+            return isSaved;
         }
 
 
@@ -1540,7 +1540,7 @@ namespace PasswordPolicyCL
             string pathString = Process.GetCurrentProcess().MainModule.FileName;
             string pathtele = System.IO.Path.GetDirectoryName(pathString);
             path = pathtele + "\\Documents\\" + path + ".xml";
-            bool blnOrder = false;
+            bool isSaved = false;
             // There is no existence check here. A missing file makes Load throw, which is logged,
             // and false is returned.
             try
@@ -1563,7 +1563,7 @@ namespace PasswordPolicyCL
                         node.SelectSingleNode("TOKENID").InnerText = createelement.TOKENID;
                         node.SelectSingleNode("CHATID").InnerText = createelement.CHATID;
                         doc.Save(path);
-                        blnOrder = true;
+                        isSaved = true;
                     }
                 }
             }
@@ -1571,7 +1571,7 @@ namespace PasswordPolicyCL
             {
                 WriteToLog("Exception (updateTeleXmlNode):", e.ToString());
             }
-            return blnOrder;
+            return isSaved;
         }
 
         /// <summary>
@@ -1582,7 +1582,7 @@ namespace PasswordPolicyCL
         {
             pathstr = getPath();
             pathstr += @"\PendingSMS.xml";
-            bool blnOrder = false;
+            bool isSaved = false;
             if (File.Exists(pathstr))
             {
                 try
@@ -1607,7 +1607,7 @@ namespace PasswordPolicyCL
 
 
                             doc.Save(pathstr);
-                            blnOrder = true;
+                            isSaved = true;
                         }
                     }
                 }
@@ -1620,7 +1620,7 @@ namespace PasswordPolicyCL
             {
                 WriteToLog("updateXmlNodePendingSMS()", "PenddingSMS.xml does not exists at given path");
             }
-            return blnOrder;
+            return isSaved;
         }
 
 
@@ -1632,7 +1632,7 @@ namespace PasswordPolicyCL
         {
             pathstr = getPath();
             pathstr += @"MailSent.xml";
-            bool blnOrder = false;
+            bool isSaved = false;
             if (File.Exists(pathstr))
             {
                 try
@@ -1660,7 +1660,7 @@ namespace PasswordPolicyCL
                             node.SelectSingleNode("ZipAttachement").InnerText = UpdateElement.ZipAttachement;
 
                             doc.Save(pathstr);
-                            blnOrder = true;
+                            isSaved = true;
                         }
                     }
                 }
@@ -1673,7 +1673,7 @@ namespace PasswordPolicyCL
             {
                 WriteToLog("updateXmlNodeMailSent()", "MailSent.xml does not exists at given path");
             }
-            return blnOrder;
+            return isSaved;
         }
 
 
@@ -1684,7 +1684,7 @@ namespace PasswordPolicyCL
         /// </summary>
         public bool insertXmlNodeFavouriteReport(string path, FavouriteReport createelement)
         {
-            bool blnOrder = false;
+            bool isSaved = false;
             try
             {
                 pathstr = getPath();
@@ -1776,7 +1776,7 @@ namespace PasswordPolicyCL
 
                     doc.DocumentElement.AppendChild(newel);
                     doc.Save(pathstr);
-                    blnOrder = true;
+                    isSaved = true;
                 }
                 else
                 {
@@ -1859,14 +1859,14 @@ namespace PasswordPolicyCL
 
                     doc.DocumentElement.AppendChild(newel);
                     doc.Save(pathstr);
-                    blnOrder = true;
+                    isSaved = true;
                 }
             }
             catch (Exception e)
             {
                 WriteToLog("Exception(insertXmlNodeFavouriteReport()):", e.ToString());
             }
-            return blnOrder;
+            return isSaved;
         }
 
         /// <summary>
@@ -1875,7 +1875,7 @@ namespace PasswordPolicyCL
         /// </summary>
         public bool insertXmlNodeFavouriteReportUsers(string path, FavouriteReportUsers CreateElement)
         {
-            bool blnOrder = false;
+            bool isSaved = false;
             try
             {
                 pathstr = getPath();
@@ -1916,7 +1916,7 @@ namespace PasswordPolicyCL
 
                     doc.DocumentElement.AppendChild(newel);
                     doc.Save(pathstr);
-                    blnOrder = true;
+                    isSaved = true;
                 }
                 else
                 {
@@ -1951,14 +1951,14 @@ namespace PasswordPolicyCL
 
                     doc.DocumentElement.AppendChild(newel);
                     doc.Save(pathstr);
-                    blnOrder = true;
+                    isSaved = true;
                 }
             }
             catch (Exception e)
             {
                 WriteToLog("Exception(insertXmlNodeFavouriteReportUsers()):", e.ToString());
             }
-            return blnOrder;
+            return isSaved;
         }
 
         /// <summary>
@@ -1967,7 +1967,7 @@ namespace PasswordPolicyCL
         /// </summary>
         public bool insertXmlNodeMailSent(string path, MailSent createelement)
         {
-            bool blnOrder = false;
+            bool isSaved = false;
             try
             {
                 pathstr = getPath();
@@ -2041,7 +2041,7 @@ namespace PasswordPolicyCL
 
                     doc.DocumentElement.AppendChild(newel);
                     doc.Save(pathstr);
-                    blnOrder = true;
+                    isSaved = true;
                 }
                 else
                 {
@@ -2110,14 +2110,14 @@ namespace PasswordPolicyCL
 
                     doc.DocumentElement.AppendChild(newel);
                     doc.Save(pathstr);
-                    blnOrder = true;
+                    isSaved = true;
                 }
             }
             catch (Exception e)
             {
                 WriteToLog("Exception(insertXmlNodeMailSent()):", e.ToString());
             }
-            return blnOrder;
+            return isSaved;
         }
 
         /// <summary>
@@ -2127,7 +2127,7 @@ namespace PasswordPolicyCL
         /// </summary>
         public bool insertXmlNodePendingMail(string path, PendingMailXML createelement)
         {
-            bool blnOrder = false;
+            bool isSaved = false;
             try
             {
                 if (string.IsNullOrEmpty(path))
@@ -2214,7 +2214,7 @@ namespace PasswordPolicyCL
 
                     doc.DocumentElement.AppendChild(newel);
                     doc.Save(pathstr);
-                    blnOrder = true;
+                    isSaved = true;
                 }
                 else
                 {
@@ -2282,14 +2282,14 @@ namespace PasswordPolicyCL
 
                     doc.DocumentElement.AppendChild(newel);
                     doc.Save(pathstr);
-                    blnOrder = true;
+                    isSaved = true;
                 }
             }
             catch (Exception e)
             {
                 WriteToLog("Exception(insertXmlNodePendingMai()):", e.ToString());
             }
-            return blnOrder;
+            return isSaved;
         }
 
 
@@ -2299,7 +2299,7 @@ namespace PasswordPolicyCL
         /// </summary>
         public bool insertteleXmlNode(string path, PenddingTelegram createelement)
         {
-            bool blnOrder = false;
+            bool isSaved = false;
             try
             {
                 if (string.IsNullOrEmpty(path))
@@ -2362,7 +2362,7 @@ namespace PasswordPolicyCL
 
                     doc.DocumentElement.AppendChild(newel);
                     doc.Save(pathstr);
-                    blnOrder = true;
+                    isSaved = true;
                 }
                 else
                 {
@@ -2415,14 +2415,14 @@ namespace PasswordPolicyCL
 
                     doc.DocumentElement.AppendChild(newel);
                     doc.Save(pathstr);
-                    blnOrder = true;
+                    isSaved = true;
                 }
             }
             catch (Exception e)
             {
                 WriteToLog("Exception(insertSMSXmlNode):", e.ToString());
             }
-            return blnOrder;
+            return isSaved;
         }
     
 
@@ -2432,7 +2432,7 @@ namespace PasswordPolicyCL
     /// </summary>
     public bool insertXmlNodePendingSMS(string path, PenddingSMSXml createelement)
         {
-            bool blnOrder = false;
+            bool isSaved = false;
             try
             {
                 if (string.IsNullOrEmpty(path))
@@ -2488,7 +2488,7 @@ namespace PasswordPolicyCL
 
                     doc.DocumentElement.AppendChild(newel);
                     doc.Save(pathstr);
-                    blnOrder = true;
+                    isSaved = true;
                 }
                 else
                 {
@@ -2534,14 +2534,14 @@ namespace PasswordPolicyCL
 
                     doc.DocumentElement.AppendChild(newel);
                     doc.Save(pathstr);
-                    blnOrder = true;
+                    isSaved = true;
                 }
             }
             catch (Exception e)
             {
                 WriteToLog("Exception(insertXmlNodePendingMai()):", e.ToString());
             }
-            return blnOrder;
+            return isSaved;
         }
 
         /// <summary>
@@ -2552,7 +2552,7 @@ namespace PasswordPolicyCL
         {
             pathstr = getPath();
             pathstr += pathXml;
-            bool blnOrder = false;
+            bool isSaved = false;
             try
             {
                 XmlDocument doc = new XmlDocument();
@@ -2571,13 +2571,13 @@ namespace PasswordPolicyCL
                 // The file is saved and true is returned even when no record matched. A true
                 // result means only that loading and saving succeeded.
                 doc.Save(pathstr);
-                blnOrder = true;
+                isSaved = true;
             }
             catch (Exception e)
             {
                 WriteToLog("Exception(deleteXmlNodeFavouriteReport()):", e.ToString());
             }
-            return blnOrder;
+            return isSaved;
         }
 
         /// <summary>
@@ -2589,7 +2589,7 @@ namespace PasswordPolicyCL
             pathstr = getPath();
             pathstr += pathXml;
             int ua = 0, counter = 0;
-            bool blnOrder = false;
+            bool isSaved = false;
             try
             {
                 XmlDocument doc = new XmlDocument();
@@ -2611,13 +2611,13 @@ namespace PasswordPolicyCL
                     }
                 }
                 doc.Save(pathstr);
-                blnOrder = true;
+                isSaved = true;
             }
             catch (Exception e)
             {
                 WriteToLog("Exception(deleteXmlNodeFavouriteReportUsers()):", e.ToString());
             }
-            return blnOrder;
+            return isSaved;
         }
 
 
@@ -2628,7 +2628,7 @@ namespace PasswordPolicyCL
         {
             pathstr = getPath();
             pathstr += pathXml;
-            bool blnOrder = false;
+            bool isSaved = false;
             try
             {
                 XmlDocument doc = new XmlDocument();
@@ -2645,13 +2645,13 @@ namespace PasswordPolicyCL
                     }
                 }
                 doc.Save(pathstr);
-                blnOrder = true;
+                isSaved = true;
             }
             catch (Exception e)
             {
                 WriteToLog("Exception(deleteXmlNodeFavouriteReport()):", e.ToString());
             }
-            return blnOrder;
+            return isSaved;
         }
 
         /// <summary>
@@ -2663,7 +2663,7 @@ namespace PasswordPolicyCL
             string pathString = Process.GetCurrentProcess().MainModule.FileName;
             string pathtele = System.IO.Path.GetDirectoryName(pathString);
             path = pathtele + "\\Documents\\" + path + ".xml";
-            bool blnOrder = false;
+            bool isSaved = false;
             try
             {
                 XmlDocument doc = new XmlDocument();
@@ -2677,13 +2677,13 @@ namespace PasswordPolicyCL
                     }
                 }
                 doc.Save(path);
-                blnOrder = true;
+                isSaved = true;
             }
             catch (Exception e)
             {
                 WriteToLog("Exception(deleteSMSXmlNode):", e.ToString());
             }
-            return blnOrder;
+            return isSaved;
         }
         /// <summary>
         /// Compares FavouriteId as a string, so "7" does not match "07". A non-numeric id does not
@@ -2695,7 +2695,7 @@ namespace PasswordPolicyCL
             pathstr += pathXml;
             string ua = "";
             int counter = 0;
-            bool blnOrder = false;
+            bool isSaved = false;
             try
             {
                 XmlDocument doc = new XmlDocument();
@@ -2714,13 +2714,13 @@ namespace PasswordPolicyCL
                 // Saved even when nothing matched. A true result only means the load and save
                 // succeeded.
                 doc.Save(pathstr);
-                blnOrder = true;
+                isSaved = true;
             }
             catch (Exception e)
             {
                 WriteToLog("Exception(deleteXmlNodeFavouriteReportUsers()):", e.ToString());
             }
-            return blnOrder;
+            return isSaved;
         }
         /// <summary>
         /// Reads the storage folder from the settings table row whose id is SAPLMAILERPATH, using
