@@ -2588,7 +2588,7 @@ namespace PasswordPolicyCL
         {
             pathstr = getPath();
             pathstr += pathXml;
-            int ua = 0, counter = 0;
+            int favouriteId = 0, counter = 0;
             bool isSaved = false;
             try
             {
@@ -2604,8 +2604,8 @@ namespace PasswordPolicyCL
                     // A FavouriteId that is empty or not an integer makes Convert.ToInt32 throw.
                     // That aborts the whole delete before anything is saved, and false is
                     // returned.
-                    ua = Convert.ToInt32(node.SelectSingleNode("FavouriteId").InnerText);
-                    if (ua == favId)
+                    favouriteId = Convert.ToInt32(node.SelectSingleNode("FavouriteId").InnerText);
+                    if (favouriteId == favId)
                     {
                         node.ParentNode.RemoveChild(node);
                     }
@@ -2730,7 +2730,7 @@ namespace PasswordPolicyCL
         /// </summary>
         public string getPath()
         {
-            String dstr = "";
+            String folderPath = "";
             try
             {
                 connectionString = System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"];
@@ -2748,7 +2748,7 @@ namespace PasswordPolicyCL
                 command.Connection = conn;
                 // ExecuteScalar returns null when no row matches, and calling ToString on that
                 // throws. The catch below then turns it into an empty result.
-                dstr += command.ExecuteScalar().ToString();
+                folderPath += command.ExecuteScalar().ToString();
             }
 
             catch (Exception e)
@@ -2759,7 +2759,7 @@ namespace PasswordPolicyCL
             {
                 if (conn != null) conn.Close();
             }
-            return dstr;
+            return folderPath;
         }
         /// <summary>
         /// Writes a new document holding only a UTF-8 declaration and an empty root element,
@@ -2808,19 +2808,19 @@ namespace PasswordPolicyCL
                 if (!System.IO.File.Exists(logFilePath + logFile))
                 {
 
-                    FileStream fs1 = File.Create(logFilePath + logFile);
-                    fs1.Close();
+                    FileStream newLogFile = File.Create(logFilePath + logFile);
+                    newLogFile.Close();
                 }
 
                 // Opened in append mode, so existing entries are kept. The writer is closed before
                 // returning, which releases the file for the next call.
-                System.IO.TextWriter _testData = new System.IO.StreamWriter(logFilePath + logFile, true);
+                System.IO.TextWriter logWriter = new System.IO.StreamWriter(logFilePath + logFile, true);
 
-                _testData.WriteLine(" ------------------------------------------- ");
-                _testData.WriteLine(DateTime.Now);
-                _testData.WriteLine(FunctionName + " ### " + message);
+                logWriter.WriteLine(" ------------------------------------------- ");
+                logWriter.WriteLine(DateTime.Now);
+                logWriter.WriteLine(FunctionName + " ### " + message);
 
-                _testData.Close();
+                logWriter.Close();
             }
             catch (Exception Ex) { String Err = Ex.Message; }
         }
