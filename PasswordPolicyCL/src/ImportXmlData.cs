@@ -2588,7 +2588,7 @@ namespace PasswordPolicyCL
         {
             pathstr = getPath();
             pathstr += pathXml;
-            int favouriteId = 0, counter = 0;
+            int favouriteId = 0;
             bool isSaved = false;
             try
             {
@@ -2600,7 +2600,6 @@ namespace PasswordPolicyCL
 
                 foreach (XmlElement node in xn)
                 {
-                    counter++;
                     // A FavouriteId that is empty or not an integer makes Convert.ToInt32 throw.
                     // That aborts the whole delete before anything is saved, and false is
                     // returned.
@@ -2693,8 +2692,6 @@ namespace PasswordPolicyCL
         {
             pathstr = getPath();
             pathstr += pathXml;
-            string ua = "";
-            int counter = 0;
             bool isSaved = false;
             try
             {
@@ -2822,7 +2819,7 @@ namespace PasswordPolicyCL
 
                 logWriter.Close();
             }
-            catch (Exception Ex) { String Err = Ex.Message; }
+            catch (Exception) { }
         }
 
         /// <summary>
@@ -2869,7 +2866,7 @@ namespace PasswordPolicyCL
                    new StringBuilder(255);
                 // A missing section or key yields the "" default, so an absent key and an empty
                 // value look the same to the caller.
-                int i = GetPrivateProfileString(
+                GetPrivateProfileString(
                    Section,
                    Key, "", temp,
                    255, this.path);
