@@ -200,7 +200,7 @@ public class ForgotPassword : global::System.Web.UI.Page {
                 string userName = Convert.ToString(command.ExecuteScalar());
                 command.CommandText = "SELECT Id FROM USERMASTER WHERE Login = ?";
                 string userId = Convert.ToString(command.ExecuteScalar());
-                string policyMessage = "";
+                string policyMessage;
                 repository.AddNewUserInPasswordPolicy(userId, false, UserID, userName, newPassword, out msg, out policyMessage);
                 if (msg.Contains("successfully")) {
                     if (testMailImport.sendMailAboutPassword(userEmail, newPassword, userName, UserID)) {
@@ -267,8 +267,7 @@ public class ForgotPassword : global::System.Web.UI.Page {
         
         try {
             query = "Update PAASSWORDPOLICY set CURRENTPASSWORD='" + passwordHex + "' where LoginID = '" + UserID.Replace("'", "''") + "'";
-            PasswordPolicyCL.PasswordPolicyRepository policyRepository = new PasswordPolicyCL.PasswordPolicyRepository();
-            policyRepository.executeScalar(query);
+            repository.executeScalar(query);
         } catch (Exception ex) {
             exp.WriteToLog("ForgotPassword.aspx.cs :updating password in PasswordPolicy_ ", ex.ToString());
         }
